@@ -24,14 +24,14 @@ namespace batchrenamer
             byte[] CipherBytes = memoryStream.ToArray();
             memoryStream.Close();
             cryptoStream.Close();
-            string EncryptedData = Encoding.Unicode.GetString(CipherBytes, 0, CipherBytes.Length);
+            string EncryptedData = Convert.ToBase64String(CipherBytes);
             System.Windows.Forms.MessageBox.Show("EncryptedString : " + EncryptedData);
             return (EncryptedData);
         }
         public string DecryptString(string InputText, string Password)
         {
             RijndaelManaged RijndaelCipher = new RijndaelManaged();
-            byte[] EncryptedData = System.Text.Encoding.Unicode.GetBytes(InputText.ToString());
+            byte[] EncryptedData = Convert.FromBase64String(InputText);
             byte[] Salt = Encoding.ASCII.GetBytes(Password.Length.ToString());
 
             PasswordDeriveBytes SecretKey = new PasswordDeriveBytes(Password, Salt);
