@@ -58,9 +58,9 @@ namespace batchrenamer
                 if (status == "2")
                 {
                     // erase license file
-                    if (System.IO.File.Exists(System.Windows.Forms.Application.StartupPath + "\\license.dat"))
+                    if (System.IO.File.Exists(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "license.dat")))
                     {
-                        System.IO.File.Delete(System.Windows.Forms.Application.StartupPath + "\\license.dat");
+                        System.IO.File.Delete(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "license.dat"));
 
                     }
                 }
