@@ -55,7 +55,6 @@ namespace batchrenamer
                 try
                 {
                     fs = new System.IO.FileStream(FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
-                    int total_bytes = 0;
                     int read_bytes = 0;
                     byte[] read_data = new byte[100];
                     int bytes_count = 0;
@@ -63,7 +62,6 @@ namespace batchrenamer
                     {
                         bytes_count = fs.Read(read_data, 0, 100);
                         if (bytes_count == 0) { break; }
-                        total_bytes += bytes_count;
                         read_bytes += bytes_count;
                     }
                     fs.Close();
