@@ -60,7 +60,7 @@ namespace batchrenamer
                     int bytes_count = 0;
                     while (true)
                     {
-                        bytes_count = fs.Read(read_data, 0, 100);
+                        bytes_count = fs.Read(read_data, 0, read_data.Length);
                         if (bytes_count == 0) { break; }
                         read_bytes += bytes_count;
                     }
