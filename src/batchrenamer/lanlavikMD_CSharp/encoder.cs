@@ -82,7 +82,7 @@ namespace batchrenamer
                     decr_data = null;
                     return tmp_arr;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     return null;
                 }
